@@ -87,6 +87,7 @@ public class Form1Tests : IDisposable
 		Assert.Equal(new Size(w,h),pic.Size);
 		Assert.Equal(new Size(w,h),Get<PictureBox>("pictureBox1").Size);
 		bool yuv=mode>3 && mode<8;
+		Bitmap[] channels=new[]{"pictureBoxR","pictureBoxG","pictureBoxB"}.Select(n => (Bitmap)Get<PictureBox>(n).Image).ToArray();
 		int tolerance=mode<4 ? 1 : yuv ? 5 : 7;
 		for(int y=0;y<h;y++){
 			for(int x=0;x<w;x++){
@@ -97,7 +98,7 @@ public class Form1Tests : IDisposable
 				for(int i=0;i<3;i++){
 					Assert.True(Math.Abs(expected[i]-got[i])<=tolerance,$"pixel {x},{y} channel {i}: {got[i]}, scene {expected[i]}");
 					if(!withChannels || yuv)	continue;
-					Color c=((Bitmap)Get<PictureBox>(new[]{"pictureBoxR","pictureBoxG","pictureBoxB"}[i]).Image).GetPixel(x,y);
+					Color c=channels[i].GetPixel(x,y);
 					Assert.Equal(got[i],new[]{c.R,c.G,c.B}[i]);
 					Assert.Equal(got[i],c.R+c.G+c.B);
 				}
