@@ -1087,12 +1087,12 @@ namespace CMOS_EYE2_Viewer
 				System.Drawing.Imaging.BitmapData bitmapData=bitmap.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
             	IntPtr ptr = bitmapData.Scan0;
 
-				int numBytes = picWidth*picHeight * 3;
+				int numBytes = bitmapData.Stride*picHeight;
 				byte[] rgbValues = new byte[numBytes]; // for 24 bit data without alpha channel
 
 				byte[] rcvDataTemp=new byte[bytesToRead];
 				int index=0;
-				if(winModeComboBox.SelectedIndex>7 && winModeComboBox.SelectedIndex<12){	//RGB565(16bit) Mode
+				if(winModeComboBox.SelectedIndex>7 && winModeComboBox.SelectedIndex<13){	//RGB565(16bit) Mode, Window Mode
 					while (serialPort1.BytesToRead<bytesToRead){}
 					serialPort1.Read(rcvDataTemp,0,bytesToRead);
 					for(int i=0; i<bytesToRead-1; i+=2){
@@ -1100,6 +1100,7 @@ namespace CMOS_EYE2_Viewer
 						rgbValues[index+1] = (byte)(((rcvDataTemp[i]&0x07)<<5)+((rcvDataTemp[i+1]&0xe0)>>3));
 						rgbValues[index+0] = (byte)((rcvDataTemp[i+1]&0x1f)<<3);
     	    	        index+=3;
+						if((i+2)%(picWidth*2)==0)	index+=bitmapData.Stride-picWidth*3;	//skip the row's padding
 					}
 				}
 				else if(winModeComboBox.SelectedIndex>-1 && winModeComboBox.SelectedIndex<4){	//BW(8bit) Mode

@@ -154,12 +154,14 @@ public class Form1Tests : IDisposable
 		AssertPictures(0,0,160,120,1,4);
 	}
 
-	[Fact]
-	public void VideoTest()
+	[Theory]
+	[InlineData(9,0,0,80,60,2)]	//RGB565 80x60
+	[InlineData(12,10,20,30,30,1)]	//window, its rows padded to 4 bytes in the bitmap
+	public void VideoTest(int mode, int x, int y, int w, int h, int step)
 	{
-		WriteMode(9,0,0,80,60);
+		WriteMode(mode,x,y,w,h);
 		Get<TextBox>("playTimesTextBox").Text="2";
 		Click("playButton");
-		AssertPictures(0,0,80,60,2,9,false);
+		AssertPictures(x,y,w,h,step,mode,false);
 	}
 }
