@@ -902,7 +902,7 @@ namespace CMOS_EYE2_Viewer
 			int picWidth=160;
 			int picHeight=120;
 			int count=0;
-			for(byte gby=0;gby<120;gby+=1){
+			for(byte gby=0;gby<picHeight;gby+=1){
 				sendData[3]=0;
 				sendData[4]=gby;
 				sendData[5]=80;
@@ -970,7 +970,7 @@ namespace CMOS_EYE2_Viewer
 			this.Invoke(new TextSet(pictureBoxB.SetWidth),new object[]{picWidth.ToString()});//Invokeを使用してdelegateに処理を依頼
 			this.Invoke(new ImageSet(pictureBoxB.SetImage),new object[]{bitmapTempB});//Invokeを使用してdelegateに処理を依頼
 
-			serialPort1.ReadTimeout = -1;
+			serialPort1.ReadTimeout = System.IO.Ports.SerialPort.InfiniteTimeout;
  			serialPort1.DataReceived+=new System.IO.Ports.SerialDataReceivedEventHandler(serialPort1_DataReceived);
 			MessageBox.Show("Buffer="+serialPort1.BytesToRead.ToString(),"Recieve Done");
 		}
