@@ -902,9 +902,9 @@ namespace CMOS_EYE2_Viewer
 			int picWidth=160;
 			int picHeight=120;
 			int count=0;
-			for(byte gby=0;gby<picHeight;gby+=1){
+			for(byte row=0;row<picHeight;row+=1){
 				sendData[3]=0;
-				sendData[4]=gby;
+				sendData[4]=row;
 				sendData[5]=80;
 				sendData[6]=1;
 				serialPort1.Write(sendData, 0, 7);
@@ -912,7 +912,7 @@ namespace CMOS_EYE2_Viewer
 				serialPort1.Read(rcvDataTemp2,count,0+160);
 				count+=160;
 				sendData[3]=80;
-				sendData[4]=gby;
+				sendData[4]=row;
 				sendData[5]=80;
 				sendData[6]=1;
 				serialPort1.Write(sendData, 0, 7);
@@ -1076,7 +1076,7 @@ namespace CMOS_EYE2_Viewer
 			pictureBox1.SetImage(bitmap);
 
 			System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height);
-			for (int itnl=0;itnl<System.Convert.ToInt32(playTimesTextBox.Text);itnl++)
+			for (int frame=0;frame<System.Convert.ToInt32(playTimesTextBox.Text);frame++)
 			{
 				sendData=new byte[10];
 				sendData[0]=170;
