@@ -631,7 +631,6 @@ namespace CMOS_EYE2_Viewer
 		{
 			serialPort1.DataReceived-=new System.IO.Ports.SerialDataReceivedEventHandler(serialPort1_DataReceived);
 
-			byte[] rcvDataTemp=new byte[1];
 			byte[] rcvDataTemp2=new byte[38500];
 
 			int bytesToRead=38400;
@@ -897,7 +896,6 @@ namespace CMOS_EYE2_Viewer
 			sendData[1]=5;
 			sendData[2]=9;
 
-			byte[] rcvDataTemp=new byte[1];
 			byte[] rcvDataTemp2=new byte[38500];
 			int picWidth=160;
 			int picHeight=120;
