@@ -749,28 +749,28 @@ namespace CMOS_EYE2_Viewer
 			else if(winModeComboBox.SelectedIndex>3 && winModeComboBox.SelectedIndex<8){	//CbYCrY422(16bit) Mode
 				for(int y=0;y<picHeight;y++){
 					for(int x=0;x<picWidth;x+=2){
-						double v=rcvDataTemp2[countTemp];
-						double u=rcvDataTemp2[countTemp+1];
-						double w=rcvDataTemp2[countTemp+2];
+						double cb=rcvDataTemp2[countTemp];
+						double luma=rcvDataTemp2[countTemp+1];
+						double cr=rcvDataTemp2[countTemp+2];
 						byte m0,m1,m2;
-						m0=(byte)chkmax(1.164*(u-16)+1.596*(w-128));
-						m1=(byte)chkmax(1.164*(u-16)-0.391*(v-128)-0.813*(w-128));
-						m2=(byte)chkmax(1.164*(u-16)+2.018*(v-128));
+						m0=(byte)chkmax(1.164*(luma-16)+1.596*(cr-128));
+						m1=(byte)chkmax(1.164*(luma-16)-0.391*(cb-128)-0.813*(cr-128));
+						m2=(byte)chkmax(1.164*(luma-16)+2.018*(cb-128));
 						bitmapTemp.SetPixel(x,y,Color.FromArgb(m0,m1,m2));
-						bitmapTempR.SetPixel(x,y,Color.FromArgb(Convert.ToByte(w),0,0));
-						bitmapTempG.SetPixel(x,y,Color.FromArgb(Convert.ToByte(u),Convert.ToByte(u),Convert.ToByte(u)));
-						bitmapTempB.SetPixel(x,y,Color.FromArgb(0,0,Convert.ToByte(v)));
+						bitmapTempR.SetPixel(x,y,Color.FromArgb(Convert.ToByte(cr),0,0));
+						bitmapTempG.SetPixel(x,y,Color.FromArgb(Convert.ToByte(luma),Convert.ToByte(luma),Convert.ToByte(luma)));
+						bitmapTempB.SetPixel(x,y,Color.FromArgb(0,0,Convert.ToByte(cb)));
 						
-						v=rcvDataTemp2[countTemp];
-						w=rcvDataTemp2[countTemp+2];
-						u=rcvDataTemp2[countTemp+3];
-						m0=(byte)chkmax(1.164*(u-16)+1.596*(w-128));
-						m1=(byte)chkmax(1.164*(u-16)-0.391*(v-128)-0.813*(w-128));
-						m2=(byte)chkmax(1.164*(u-16)+2.018*(v-128));
+						cb=rcvDataTemp2[countTemp];
+						cr=rcvDataTemp2[countTemp+2];
+						luma=rcvDataTemp2[countTemp+3];
+						m0=(byte)chkmax(1.164*(luma-16)+1.596*(cr-128));
+						m1=(byte)chkmax(1.164*(luma-16)-0.391*(cb-128)-0.813*(cr-128));
+						m2=(byte)chkmax(1.164*(luma-16)+2.018*(cb-128));
 						bitmapTemp.SetPixel(x+1,y,Color.FromArgb(m0,m1,m2));
-						bitmapTempR.SetPixel(x+1,y,Color.FromArgb(Convert.ToByte(w),0,0));
-						bitmapTempG.SetPixel(x+1,y,Color.FromArgb(Convert.ToByte(u),Convert.ToByte(u),Convert.ToByte(u)));
-						bitmapTempB.SetPixel(x+1,y,Color.FromArgb(0,0,Convert.ToByte(v)));
+						bitmapTempR.SetPixel(x+1,y,Color.FromArgb(Convert.ToByte(cr),0,0));
+						bitmapTempG.SetPixel(x+1,y,Color.FromArgb(Convert.ToByte(luma),Convert.ToByte(luma),Convert.ToByte(luma)));
+						bitmapTempB.SetPixel(x+1,y,Color.FromArgb(0,0,Convert.ToByte(cb)));
 
 						countTemp+=4;
 					}
@@ -926,28 +926,28 @@ namespace CMOS_EYE2_Viewer
 			int countTemp=0;
 			for(int y=0;y<picHeight;y++){
 				for(int x=0;x<picWidth;x+=2){
-					double v=rcvDataTemp2[countTemp];
-					double u=rcvDataTemp2[countTemp+1];
-					double w=rcvDataTemp2[countTemp+2];
+					double cb=rcvDataTemp2[countTemp];
+					double luma=rcvDataTemp2[countTemp+1];
+					double cr=rcvDataTemp2[countTemp+2];
 					byte m0,m1,m2;
-					m0=(byte)chkmax(1.164*(u-16)+1.596*(w-128));
-					m1=(byte)chkmax(1.164*(u-16)-0.391*(v-128)-0.813*(w-128));
-					m2=(byte)chkmax(1.164*(u-16)+2.018*(v-128));
+					m0=(byte)chkmax(1.164*(luma-16)+1.596*(cr-128));
+					m1=(byte)chkmax(1.164*(luma-16)-0.391*(cb-128)-0.813*(cr-128));
+					m2=(byte)chkmax(1.164*(luma-16)+2.018*(cb-128));
 					bitmapTemp.SetPixel(x,y,Color.FromArgb(m0,m1,m2));
-					bitmapTempR.SetPixel(x,y,Color.FromArgb(Convert.ToByte(w),0,0));
-					bitmapTempG.SetPixel(x,y,Color.FromArgb(Convert.ToByte(u),Convert.ToByte(u),Convert.ToByte(u)));
-					bitmapTempB.SetPixel(x,y,Color.FromArgb(0,0,Convert.ToByte(v)));
+					bitmapTempR.SetPixel(x,y,Color.FromArgb(Convert.ToByte(cr),0,0));
+					bitmapTempG.SetPixel(x,y,Color.FromArgb(Convert.ToByte(luma),Convert.ToByte(luma),Convert.ToByte(luma)));
+					bitmapTempB.SetPixel(x,y,Color.FromArgb(0,0,Convert.ToByte(cb)));
 					
-					v=rcvDataTemp2[countTemp];
-					w=rcvDataTemp2[countTemp+2];
-					u=rcvDataTemp2[countTemp+3];
-					m0=(byte)chkmax(1.164*(u-16)+1.596*(w-128));
-					m1=(byte)chkmax(1.164*(u-16)-0.391*(v-128)-0.813*(w-128));
-					m2=(byte)chkmax(1.164*(u-16)+2.018*(v-128));
+					cb=rcvDataTemp2[countTemp];
+					cr=rcvDataTemp2[countTemp+2];
+					luma=rcvDataTemp2[countTemp+3];
+					m0=(byte)chkmax(1.164*(luma-16)+1.596*(cr-128));
+					m1=(byte)chkmax(1.164*(luma-16)-0.391*(cb-128)-0.813*(cr-128));
+					m2=(byte)chkmax(1.164*(luma-16)+2.018*(cb-128));
 					bitmapTemp.SetPixel(x+1,y,Color.FromArgb(m0,m1,m2));
-					bitmapTempR.SetPixel(x+1,y,Color.FromArgb(Convert.ToByte(w),0,0));
-					bitmapTempG.SetPixel(x+1,y,Color.FromArgb(Convert.ToByte(u),Convert.ToByte(u),Convert.ToByte(u)));
-					bitmapTempB.SetPixel(x+1,y,Color.FromArgb(0,0,Convert.ToByte(v)));
+					bitmapTempR.SetPixel(x+1,y,Color.FromArgb(Convert.ToByte(cr),0,0));
+					bitmapTempG.SetPixel(x+1,y,Color.FromArgb(Convert.ToByte(luma),Convert.ToByte(luma),Convert.ToByte(luma)));
+					bitmapTempB.SetPixel(x+1,y,Color.FromArgb(0,0,Convert.ToByte(cb)));
 
 					countTemp+=4;
 				}
@@ -1115,19 +1115,19 @@ namespace CMOS_EYE2_Viewer
 					while (serialPort1.BytesToRead<bytesToRead){}
 					serialPort1.Read(rcvDataTemp,0,bytesToRead);
 					for(int i=0; i<bytesToRead-3; i+=4){
-						double v=rcvDataTemp[i];
-						double u=rcvDataTemp[i+1];
-						double w=rcvDataTemp[i+2];
-						rgbValues[index+2] = (byte)chkmax(1.164*(u-16)+1.596*(w-128));
-						rgbValues[index+1] = (byte)chkmax(1.164*(u-16)-0.391*(v-128)-0.813*(w-128));
-						rgbValues[index] = (byte)chkmax(1.164*(u-16)+2.018*(v-128));
+						double cb=rcvDataTemp[i];
+						double luma=rcvDataTemp[i+1];
+						double cr=rcvDataTemp[i+2];
+						rgbValues[index+2] = (byte)chkmax(1.164*(luma-16)+1.596*(cr-128));
+						rgbValues[index+1] = (byte)chkmax(1.164*(luma-16)-0.391*(cb-128)-0.813*(cr-128));
+						rgbValues[index] = (byte)chkmax(1.164*(luma-16)+2.018*(cb-128));
 						
-						v=rcvDataTemp[i];
-						w=rcvDataTemp[i+2];
-						u=rcvDataTemp[i+3];
-						rgbValues[index+5] = (byte)chkmax(1.164*(u-16)+1.596*(w-128));
-						rgbValues[index+4] = (byte)chkmax(1.164*(u-16)-0.391*(v-128)-0.813*(w-128));
-						rgbValues[index+3] = (byte)chkmax(1.164*(u-16)+2.018*(v-128));
+						cb=rcvDataTemp[i];
+						cr=rcvDataTemp[i+2];
+						luma=rcvDataTemp[i+3];
+						rgbValues[index+5] = (byte)chkmax(1.164*(luma-16)+1.596*(cr-128));
+						rgbValues[index+4] = (byte)chkmax(1.164*(luma-16)-0.391*(cb-128)-0.813*(cr-128));
+						rgbValues[index+3] = (byte)chkmax(1.164*(luma-16)+2.018*(cb-128));
 						
 						index+=6;
 					}
